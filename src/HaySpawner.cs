@@ -93,10 +93,10 @@ public class HaySpawner : MonoBehaviour
 
         // Every bale gets this fixed rotation; the prefab's own rotation is not used.
         Quaternion prefabRotation = Quaternion.Euler(270, 0, 0);
-        GameObject hay = Instantiate(hayPrefab, spawnPosition, prefabRotation);
+        GameObject newHay = Instantiate(hayPrefab, spawnPosition, prefabRotation);
         // The prefab must carry a Hay component.
-        hay.GetComponent<Hay>().SetSpawner(this);
-        activeHays.Add(hay);
+        newHay.GetComponent<Hay>().SetSpawner(this);
+        activeHays.Add(newHay);
     }
 
     public void OnHayCollected(GameObject collectedHay)
