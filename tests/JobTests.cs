@@ -157,8 +157,7 @@ public class JobTests : Play
         Load("Game");
         Manager.CollectHay();
         Manager.CollectHay();
-        Manager.timeLeft = 0.01f;
-        Run("wait 0.1");
+        RunOutOfTime();
         Assert.True(Manager.isGameOver && Time.timeScale == 0f);
         Assert.True(Manager.explosionParticles.isPlaying && Manager.gameOverSound.isPlaying);
         Assert.True(Manager.pitchforkObject.activeSelf && !Manager.gameOverUI.activeSelf);
@@ -167,22 +166,20 @@ public class JobTests : Play
         Assert.InRange(Manager.gameOverFade.alpha, 0f, 0.5f);
         Run("wait 1.5");
         Assert.Equal(1f, Manager.gameOverFade.alpha);
-        // Read back from the file, as a new run would.
-        PlayerPrefs.path = PlayerPrefs.path;
-        Assert.Equal(2, PlayerPrefs.GetInt("HighestHayCollected"));
+        Assert.Equal(2, SavedHighScore());
     }
 
     [Fact]
     public void RestartPlaysAgainAndMenuLeaves()
     {
         Load("Game");
-        Manager.timeLeft = 0.01f;
-        Run("wait 1.2", "click Restart", "wait 0.5");
+        RunOutOfTime();
+        Run("wait 1.1", "click Restart", "wait 0.5");
         Assert.Equal("Game", Scene);
         Assert.False(Manager.isGameOver);
         Assert.InRange(Manager.timeLeft, 29f, 29.99f);
-        Manager.timeLeft = 0.01f;
-        Run("wait 1.2", "click Menu");
+        RunOutOfTime();
+        Run("wait 1.1", "click Menu");
         Assert.Equal("Menu", Scene);
         Assert.Equal(1f, Time.timeScale);
     }

@@ -38,6 +38,20 @@ public abstract class Play
             Program.Run(line);
     }
 
+    // Lets the countdown reach 0.
+    protected static void RunOutOfTime()
+    {
+        Manager.timeLeft = 0.01f;
+        Run("wait 0.1");
+    }
+
+    // The high score as a new run reads it from the file.
+    protected static int SavedHighScore()
+    {
+        PlayerPrefs.path = PlayerPrefs.path;
+        return PlayerPrefs.GetInt("HighestHayCollected");
+    }
+
     // The mouse command that puts the cursor over a point on the map.
     protected static string MouseOver(Vector3 point)
     {

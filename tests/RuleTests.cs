@@ -50,18 +50,16 @@ public class RuleTests : Play
         PlayerPrefs.Save();
         Load("Game");
         Manager.CollectHay();
-        Manager.timeLeft = 0.01f;
-        Run("wait 0.1");
-        PlayerPrefs.path = PlayerPrefs.path;
-        Assert.Equal(5, PlayerPrefs.GetInt("HighestHayCollected"));
+        RunOutOfTime();
+        Assert.Equal(5, SavedHighScore());
     }
 
     [Fact]
     public void GameManagerDoesNotPauseAfterGameOver()
     {
         Load("Game");
-        Manager.timeLeft = 0.01f;
-        Run("wait 0.1", "key Escape", "click Pause");
+        RunOutOfTime();
+        Run("key Escape", "click Pause");
         Assert.False(Manager.pauseMenuUI.activeSelf);
     }
 

@@ -314,7 +314,7 @@ namespace UnityEngine
             return false;
         }
 
-        static IEnumerable<T> Active<T>() =>
+        static List<T> Active<T>() =>
             objects.Where(o => o.activeSelf && !o.dying).SelectMany(o => o.components).OfType<T>().ToList();
 
         static List<MonoBehaviour> Live() => Active<MonoBehaviour>().Where(b => b.enabled && !b.dying).ToList();
@@ -322,7 +322,7 @@ namespace UnityEngine
         // OnTriggerEnter goes to both sides when two boxes, one a trigger, begin to overlap.
         static void Triggers()
         {
-            List<Collider> cols = Active<Collider>().ToList();
+            List<Collider> cols = Active<Collider>();
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < cols.Count; i++)
             {
