@@ -90,8 +90,9 @@ public static class Program
         foreach (GameObject o in Engine.objects.Where(Shown))
         {
             string s = "  " + o.name + " at " + o.transform.position;
-            if (o.transform.eulerAngles.sqrMagnitude > 1e-4f)
-                s += " turned " + o.transform.eulerAngles;
+            Vector3 turned = o.transform.eulerAngles;
+            if (turned.sqrMagnitude > 1e-4f)
+                s += " turned " + turned;
             Text text = o.GetComponent<Text>();
             if (text != null && text.enabled)
                 s += " text \"" + text.text + "\" colour " + text.color;
