@@ -86,7 +86,8 @@ public static class Program
 
     static void Show()
     {
-        Console.WriteLine("Scene " + SceneManager.GetActiveScene().name + ", cursor " + (Cursor.visible ? "shown" : "hidden"));
+        Console.WriteLine("Scene " + SceneManager.GetActiveScene().name + ", cursor " + (Cursor.visible ? "shown" : "hidden")
+            + (AudioListener.pause ? ", sound paused" : ""));
         foreach (GameObject o in Engine.objects.Where(Shown))
         {
             string s = "  " + o.name + " at " + o.transform.position;

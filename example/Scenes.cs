@@ -120,5 +120,7 @@ public static class Scenes
         Button(UI<Image>("Resume").gameObject, gm.pauseMenuUI, gm.ResumeGame);
         Button(UI<Image>("Restart").gameObject, gm.gameOverUI, gm.RestartGame);
         Button(UI<Image>("Menu").gameObject, gm.gameOverUI, gm.GoToMenu);
+        Button(UI<Image>("Restart").gameObject, gm.pauseMenuUI, gm.RestartGame);
+        Button(UI<Image>("Menu").gameObject, gm.pauseMenuUI, gm.GoToMenu);
     }
 }

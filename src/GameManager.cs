@@ -312,12 +312,14 @@ public class GameManager : MonoBehaviour
     {
         // Reset first, since game over or pause left time frozen.
         Time.timeScale = 1f;
+        AudioListener.pause = false;
         SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
 
     public void GoToMenu()
     {
         Time.timeScale = 1f;
+        AudioListener.pause = false;
         SceneManager.LoadScene("Menu");
     }
 

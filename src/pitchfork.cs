@@ -155,6 +155,8 @@ public class pitchfork : MonoBehaviour
         if (currentCharge >= pumpingStartPercent)
         {
             currentCharge += (chargeRate * 1.5f) * Time.deltaTime;
+            if (currentCharge > maxCharge)
+                currentCharge = maxCharge;
 
             if (pumpingSound != null && !pumpingSound.isPlaying)
                 pumpingSound.Play();

@@ -178,10 +178,14 @@ public class JobTests : Play
         Assert.Equal("Game", Scene);
         Assert.False(Manager.isGameOver);
         Assert.InRange(Manager.timeLeft, 29f, 29.99f);
+        Run("key Escape", "click Restart", "wait 0.1");
+        Assert.False(AudioListener.pause);
         RunOutOfTime();
         Run("wait 1.1", "click Menu");
         Assert.Equal("Menu", Scene);
         Assert.Equal(1f, Time.timeScale);
+        Run("click Play", "wait 0.1", "key Escape", "click Menu");
+        Assert.True(Scene == "Menu" && !AudioListener.pause);
     }
 
     [Fact]

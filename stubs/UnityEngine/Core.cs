@@ -194,10 +194,15 @@ namespace UnityEngine
             Time.unscaledTime += dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
-            foreach (MonoBehaviour b in Live().Where(b => !b.started))
+            // Scripts made by another's Start also start before the physics step.
+            List<MonoBehaviour> fresh;
+            while ((fresh = Live().Where(b => !b.started).ToList()).Count > 0)
             {
-                b.started = true;
-                Send(b, "Start");
+                foreach (MonoBehaviour b in fresh)
+                {
+                    b.started = true;
+                    Send(b, "Start");
+                }
             }
             if (Time.timeScale > 0f)
             {
