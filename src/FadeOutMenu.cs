@@ -20,7 +20,7 @@ public class FadeOutMenu : MonoBehaviour
             return;
         }
 
-        // Zapisz oryginalny kolor i stw√≥rz kopiƒô do modyfikacji alfa
+        // Zapisz oryginalny kolor i stwórz kopię do modyfikacji alfa
         originalColor = panelImage.color;
     }
 
